@@ -113,10 +113,8 @@ public class AhoraConexion {
         try {
             if ((pCn != null)) {
                 pCn.Close();
+                pCn.InfoMessage -= OnInfoMessage;
             }
-            // Detaching runs even when pCn is null, which throws a NullReferenceException that is
-            // reported through aErr.
-            pCn.InfoMessage -= OnInfoMessage;
             returnval = true;
         } catch (Exception ex) {
             aErr = ex.Message.ToString();
@@ -171,8 +169,6 @@ public class AhoraConexion {
 				}
 				else
 				{
-					// InfoMessage is not cleared here, so server messages from earlier calls are
-					// carried into later error texts.
 					aErr = InfoMessage + "\r\n" + aErr;
 				}
 			}
@@ -193,6 +189,7 @@ public class AhoraConexion {
             aErr = aErr + "\r\n" + errMsg;
             returnval = false;
         } finally {
+            InfoMessage = null;
             if (cmSp != null) {
                 // Clearing the collection releases the parameters so the caller's array can be
                 // added to another command; a SqlParameter can belong to only one collection at a
@@ -218,6 +215,7 @@ public class AhoraConexion {
             cmSp.CommandType = CommandType.StoredProcedure;
             cmSp.CommandText = aProcedimiento;
             cmSp.Connection = pCn;
+            cmSp.Parameters.AddRange(lParam);
             try {
                 cmSp.ExecuteNonQuery();
             } catch (SqlException sqlex) {

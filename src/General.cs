@@ -27,10 +27,8 @@ internal static class General {
         writerSettings.Indent = true;
 
         XmlDocument xml = new XmlDocument();
-        // This resolves the relative file name against the current working directory, unlike
-        // DameValorNodo, so both work on the same file only when the process runs from its own
-        // folder.
-        xml.Load(configFile);
+        string rutaConfig = System.IO.Path.Combine(My.MyProject.Application.Info.DirectoryPath, configFile);
+        xml.Load(rutaConfig);
 
         XmlNode rootNode = xml.DocumentElement;
         // Walks only three levels below the root, where settings groups appear, and updates the
@@ -47,9 +45,8 @@ internal static class General {
                             gnodo.ChildNodes[0].InnerText = aValor;
                             if (Operators.CompareString(aValor, "", false) == 0)
                                 gnodo.ChildNodes[0].InnerText = "";
-                            xml.Save(configFile);
-                            // Always returns false, whether or not a node was found and saved.
-                            return returnval;
+                            xml.Save(rutaConfig);
+                            return true;
                         }
                     }
 
