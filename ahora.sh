@@ -17,7 +17,7 @@ database() {
     bbdd=$(setting BBDD)
     port=$(setting Server | sed 's/.*,//')
     read -r version cluster _ < <(pg_lsclusters -h | head -n 1)
-    pg_ctlcluster "$version" "$cluster" start 2>/dev/null || true
+    pg_ctlcluster "$version" "$cluster" start >/dev/null 2>&1 || true
     psql_postgres() { runuser -u postgres -- psql -qtAX "$@"; }
     until psql_postgres -c 'SELECT 1' >/dev/null 2>&1; do sleep 1; done
     [ "$(psql_postgres -c "SELECT 1 FROM pg_roles WHERE rolname = 'ahora'")" = 1 ] ||
@@ -43,10 +43,14 @@ case "${1:-}" in
     start)
         dotnet build src -v q -nologo
         database
+        logins=$(grep -c '^login:' stubs/SqlServer/stand-in.log || true)
         mono-service -l:"$lock" "$exe"
-        # The lock file holds the process once OnStart has connected; a failed start ends the process.
-        while [ ! -s "$lock" ] && pgrep -f "mono-service.exe -l:$lock" >/dev/null; do sleep 1; done
-        if [ -s "$lock" ]; then
+        # Started once the stand-in sees the service's login; a failed start ends the process, and mono-service
+        # writes its error to syslog.
+        while pgrep -f "mono-service.exe -l:$lock" >/dev/null &&
+            [ "$(grep -c '^login:' stubs/SqlServer/stand-in.log)" = "$logins" ]; do sleep 1; done
+        sleep 1
+        if pgrep -f "mono-service.exe -l:$lock" >/dev/null; then
             echo "Ahora_Impresion runs (process $(cat "$lock")); stop it with: bash ahora.sh stop"
         else
             echo "Ahora_Impresion did not start; mono-service wrote why to syslog" >&2
