@@ -84,12 +84,14 @@ public class AhoraConexion {
                 throw new Exception("No se especifico ningun Usuario");
             }
 
-            // Values are concatenated into the connection string without escaping; a value
-            // containing ';' or '=' alters the other keywords.
-            cnString = "data source = " + pSrv + "; initial catalog = " + pBD + "; user id = " + pUsr + "; ";
+            SqlConnectionStringBuilder cnBuilder = new SqlConnectionStringBuilder();
+            cnBuilder.DataSource = pSrv;
+            cnBuilder.InitialCatalog = pBD;
+            cnBuilder.UserID = pUsr;
             if (!IsBlank(pPass)) {
-                cnString = (cnString + (" password = " + pPass)); 
+                cnBuilder.Password = pPass;
             }
+            cnString = cnBuilder.ConnectionString;
             if (pCn != null) {
                 pCn.Close();
                 pCn = null;

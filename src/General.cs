@@ -70,8 +70,8 @@ internal static class General {
 
             // A name attribute wins over key: connection strings return connectionString, other
             // named elements return their inner text, and appSettings entries return value. The
-            // search is depth-first and stops at the first match within a node list; matches in
-            // deeper branches do not stop the outer loop, so a later sibling can overwrite Valor.
+            // search is depth-first and stops at the first match, or in a deeper branch at the first
+            // match with a value.
             if (Nodo.Attributes != null && Nodo.Attributes.GetNamedItem("name") != null && Operators.CompareString(Nodo.Attributes.GetNamedItem("name").Value, NodoBuscado, false) == 0) {
                 if (Nodo.Attributes.GetNamedItem("connectionString") != null)
                     Valor = Nodo.Attributes.GetNamedItem("connectionString").Value;
@@ -81,8 +81,11 @@ internal static class General {
             } else if (Nodo.Attributes != null && Nodo.Attributes.GetNamedItem("key") != null && Operators.CompareString(Nodo.Attributes.GetNamedItem("key").Value, NodoBuscado, false) == 0) {
                 Valor = Nodo.Attributes.GetNamedItem("value").Value;
                 return;
-            } else if (Nodo.HasChildNodes) // Lo buscamos en los hijos del nodo
+            } else if (Nodo.HasChildNodes) { // Lo buscamos en los hijos del nodo
                 BuscarNodo(Nodo, NodoBuscado, ref Valor);
+                if (Valor.Length > 0)
+                    return;
+            }
         }
     }
 

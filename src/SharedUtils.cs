@@ -73,7 +73,7 @@ public class SharedUtils
 				string text2 = text.Substring(text.LastIndexOf("\\") + 1, text.Length - text.LastIndexOf("\\") - 1);
 				if (text2.Length > 0)
 				{
-					string text3 = text2.Substring(0, text2.IndexOf("."));
+					string text3 = text2.IndexOf(".") >= 0 ? text2.Substring(0, text2.IndexOf(".")) : text2;
 					string path = text3 + ".zip";
 					string text4 = text.Substring(0, text.LastIndexOf("\\")) + "\\FACE_temp" + text3;
 					if (File.Exists(text4 + "\\" + text2))
@@ -133,6 +133,7 @@ public class SharedUtils
 		{
 			ProjectData.SetProjectError(ex3);
 			Exception ex4 = ex3;
+			aError = ex4.ToString();
 			result = false;
 			ProjectData.ClearProjectError();
 		}
@@ -170,7 +171,7 @@ public class SharedUtils
 								text3 = Conversions.ToString(aIdDocObjeto) + ".zip";
 							}
 							Directory.CreateDirectory(text2);
-							File.Copy(text, text2 + "\\" + text4);
+							File.Copy(text, text2 + "\\" + text4, true);
 						}
 					}
 				}
@@ -240,6 +241,7 @@ public class SharedUtils
 		{
 			ProjectData.SetProjectError(ex3);
 			Exception ex4 = ex3;
+			aError = ex4.ToString();
 			result = false;
 			ProjectData.ClearProjectError();
 		}

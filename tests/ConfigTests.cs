@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.ServiceProcess;
 using Xunit;
 
@@ -13,11 +15,17 @@ public class ConfigTests : ExeConfigTest {
 
     [Fact]
     public void GuardaValorNodoSavesWhatDameValorNodoReads() {
-        Assert.True(General.GuardaValorNodo("IdDelegacion", "7"));
-        Assert.Equal("7", General.DameValorNodo("IdDelegacion"));
-        Assert.True(General.GuardaValorNodo("Password", ""));
-        Assert.Equal("", General.DameValorNodo("Password"));
-        Assert.False(General.GuardaValorNodo("NoExiste", "1"));
+        string trabajo = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = Path.GetTempPath();
+        try {
+            Assert.True(General.GuardaValorNodo("IdDelegacion", "7"));
+            Assert.Equal("7", General.DameValorNodo("IdDelegacion"));
+            Assert.True(General.GuardaValorNodo("Password", ""));
+            Assert.Equal("", General.DameValorNodo("Password"));
+            Assert.False(General.GuardaValorNodo("NoExiste", "1"));
+        } finally {
+            Environment.CurrentDirectory = trabajo;
+        }
     }
 
     [Fact]

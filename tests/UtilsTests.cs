@@ -66,6 +66,7 @@ public class UtilsTests : IDisposable {
         tabla.Columns.Add("RutaFisica");
         tabla.Rows.Add(NewFile("anexo1.pdf"));
         tabla.Rows.Add(NewFile("anexo2.pdf"));
+        tabla.Rows.Add(dir + "\\anexo2.pdf");
         string zip = "", err = "";
         Assert.True(SharedUtils.ComprimirFicheros(tabla, 42, NewFile("documento.xml"), ref zip, ref err));
         Assert.Equal(dir + "\\42.zip", zip);
