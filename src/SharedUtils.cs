@@ -68,52 +68,50 @@ public class SharedUtils
 		bool result = default;
 		try
 		{
-			string text = aNombreFicheroOrigen;
-			if (File.Exists(text)) {
-				string text2 = text.Substring(text.LastIndexOf("\\") + 1, text.Length - text.LastIndexOf("\\") - 1);
-				if (text2.Length > 0)
+			if (File.Exists(aNombreFicheroOrigen)) {
+				string nombreFichero = aNombreFicheroOrigen.Substring(aNombreFicheroOrigen.LastIndexOf("\\") + 1, aNombreFicheroOrigen.Length - aNombreFicheroOrigen.LastIndexOf("\\") - 1);
+				if (nombreFichero.Length > 0)
 				{
-					string text3 = text2.IndexOf(".") >= 0 ? text2.Substring(0, text2.IndexOf(".")) : text2;
-					string path = text3 + ".zip";
-					string text4 = text.Substring(0, text.LastIndexOf("\\")) + "\\FACE_temp" + text3;
-					if (File.Exists(text4 + "\\" + text2))
+					string nombreBase = nombreFichero.IndexOf(".") >= 0 ? nombreFichero.Substring(0, nombreFichero.IndexOf(".")) : nombreFichero;
+					string ficheroZip = nombreBase + ".zip";
+					string carpetaTemp = aNombreFicheroOrigen.Substring(0, aNombreFicheroOrigen.LastIndexOf("\\")) + "\\FACE_temp" + nombreBase;
+					if (File.Exists(carpetaTemp + "\\" + nombreFichero))
 					{
-						File.Delete(text4 + "\\" + text2);
+						File.Delete(carpetaTemp + "\\" + nombreFichero);
 					}
-					if (Directory.Exists(text4))
+					if (Directory.Exists(carpetaTemp))
 					{
-						Directory.Delete(text4, true);
+						Directory.Delete(carpetaTemp, true);
 					}
-					Directory.CreateDirectory(text4);
-					File.Copy(text, text4 + "\\" + text2);
-					string text5 = text.Substring(0, text.LastIndexOf("\\"));
-					if (text5.EndsWith("\\"))
+					Directory.CreateDirectory(carpetaTemp);
+					File.Copy(aNombreFicheroOrigen, carpetaTemp + "\\" + nombreFichero);
+					string rutaZip = aNombreFicheroOrigen.Substring(0, aNombreFicheroOrigen.LastIndexOf("\\"));
+					if (rutaZip.EndsWith("\\"))
 					{
-						text5 += path;
+						rutaZip += ficheroZip;
 					}
 					else
 					{
-						text5 = text5 + "\\" + path;
+						rutaZip = rutaZip + "\\" + ficheroZip;
 					}
-					if (File.Exists(text5))
+					if (File.Exists(rutaZip))
 					{
-						File.Delete(text5);
+						File.Delete(rutaZip);
 					}
 					try
 					{
-						System.IO.Compression.ZipFile.CreateFromDirectory(text4, text5);
-						if (Directory.Exists(text4))
+						System.IO.Compression.ZipFile.CreateFromDirectory(carpetaTemp, rutaZip);
+						if (Directory.Exists(carpetaTemp))
 						{
-							Directory.Delete(text4, true);
+							Directory.Delete(carpetaTemp, true);
 						}
-						aNombreZip = text5;
+						aNombreZip = rutaZip;
 						result = true;
 					}
 					catch (Exception ex)
 					{
 						ProjectData.SetProjectError(ex);
-						Exception ex2 = ex;
-						aError = ex2.ToString();
+						aError = ex.ToString();
 						result = false;
 						ProjectData.ClearProjectError();
 					}
@@ -125,15 +123,14 @@ public class SharedUtils
 			}
 			else
 			{
-				aError = "Error.La ruta (" + text + ") dle fichero a comprimir no existe";
+				aError = "Error.La ruta (" + aNombreFicheroOrigen + ") dle fichero a comprimir no existe";
 				result = false;
 			}
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
-			ProjectData.SetProjectError(ex3);
-			Exception ex4 = ex3;
-			aError = ex4.ToString();
+			ProjectData.SetProjectError(ex);
+			aError = ex.ToString();
 			result = false;
 			ProjectData.ClearProjectError();
 		}
@@ -145,103 +142,101 @@ public class SharedUtils
 		bool result;
 		try
 		{
-			string text = "";
-			string text2 = "";
-			string text3 = "";
+			string rutaFichero = "";
+			string carpetaTemp = "";
+			string ficheroZip = "";
 			if (aDTable != null)
 			{
 				foreach (DataRow dataRow in aDTable.Rows)
 				{
-					text = Conversions.ToString(dataRow["RutaFisica"]);
-					if (File.Exists(text))
+					rutaFichero = Conversions.ToString(dataRow["RutaFisica"]);
+					if (File.Exists(rutaFichero))
 					{
-						string text4 = text.Substring(text.LastIndexOf("\\") + 1, text.Length - text.LastIndexOf("\\") - 1);
-						if (text4.Length > 0)
+						string nombreFichero = rutaFichero.Substring(rutaFichero.LastIndexOf("\\") + 1, rutaFichero.Length - rutaFichero.LastIndexOf("\\") - 1);
+						if (nombreFichero.Length > 0)
 						{
-							if (text2.Length == 0)
+							if (carpetaTemp.Length == 0)
 							{
-								text2 = text.Substring(0, text.LastIndexOf("\\")) + "\\FACE_temp" + Conversions.ToString(aIdDocObjeto);
+								carpetaTemp = rutaFichero.Substring(0, rutaFichero.LastIndexOf("\\")) + "\\FACE_temp" + Conversions.ToString(aIdDocObjeto);
 							}
-							if (Directory.Exists(text2) & (text3.Length == 0))
+							if (Directory.Exists(carpetaTemp) & (ficheroZip.Length == 0))
 							{
-								Directory.Delete(text2, true);
+								Directory.Delete(carpetaTemp, true);
 							}
-							if (text3.Length == 0)
+							if (ficheroZip.Length == 0)
 							{
-								text3 = Conversions.ToString(aIdDocObjeto) + ".zip";
+								ficheroZip = Conversions.ToString(aIdDocObjeto) + ".zip";
 							}
-							Directory.CreateDirectory(text2);
-							File.Copy(text, text2 + "\\" + text4, true);
+							Directory.CreateDirectory(carpetaTemp);
+							File.Copy(rutaFichero, carpetaTemp + "\\" + nombreFichero, true);
 						}
 					}
 				}
 			}
 			if (File.Exists(aNombreFicheroOrigen))
 			{
-				if (text.Length == 0)
+				if (rutaFichero.Length == 0)
 				{
-					text = aNombreFicheroOrigen;
+					rutaFichero = aNombreFicheroOrigen;
 				}
-				string text4 = aNombreFicheroOrigen.Substring(aNombreFicheroOrigen.LastIndexOf("\\") + 1, aNombreFicheroOrigen.Length - aNombreFicheroOrigen.LastIndexOf("\\") - 1);
-				if (text4.Length > 0)
+				string nombreFichero = aNombreFicheroOrigen.Substring(aNombreFicheroOrigen.LastIndexOf("\\") + 1, aNombreFicheroOrigen.Length - aNombreFicheroOrigen.LastIndexOf("\\") - 1);
+				if (nombreFichero.Length > 0)
 				{
-					if (text2.Length == 0)
+					if (carpetaTemp.Length == 0)
 					{
-						text2 = text.Substring(0, text.LastIndexOf("\\")) + "\\FACE_temp" + Conversions.ToString(aIdDocObjeto);
+						carpetaTemp = rutaFichero.Substring(0, rutaFichero.LastIndexOf("\\")) + "\\FACE_temp" + Conversions.ToString(aIdDocObjeto);
 					}
-					if (File.Exists(text2 + "\\" + text4))
+					if (File.Exists(carpetaTemp + "\\" + nombreFichero))
 					{
-						File.Delete(text2 + "\\" + text4);
+						File.Delete(carpetaTemp + "\\" + nombreFichero);
 					}
-					if (Directory.Exists(text2) & (text3.Length == 0))
+					if (Directory.Exists(carpetaTemp) & (ficheroZip.Length == 0))
 					{
-						Directory.Delete(text2, true);
+						Directory.Delete(carpetaTemp, true);
 					}
-					if (text3.Length == 0)
+					if (ficheroZip.Length == 0)
 					{
-						text3 = Conversions.ToString(aIdDocObjeto) + ".zip";
+						ficheroZip = Conversions.ToString(aIdDocObjeto) + ".zip";
 					}
-					Directory.CreateDirectory(text2);
-					File.Copy(aNombreFicheroOrigen, text2 + "\\" + text4);
+					Directory.CreateDirectory(carpetaTemp);
+					File.Copy(aNombreFicheroOrigen, carpetaTemp + "\\" + nombreFichero);
 				}
 			}
-			string text5 = text.Substring(0, text.LastIndexOf("\\"));
-			if (text5.EndsWith("\\"))
+			string rutaZip = rutaFichero.Substring(0, rutaFichero.LastIndexOf("\\"));
+			if (rutaZip.EndsWith("\\"))
 			{
-				text5 += text3;
+				rutaZip += ficheroZip;
 			}
 			else
 			{
-				text5 = text5 + "\\" + text3;
+				rutaZip = rutaZip + "\\" + ficheroZip;
 			}
-			if (File.Exists(text5))
+			if (File.Exists(rutaZip))
 			{
-				File.Delete(text5);
+				File.Delete(rutaZip);
 			}
 			try
 			{
-				System.IO.Compression.ZipFile.CreateFromDirectory(text2, text5);
-				if (Directory.Exists(text2))
+				System.IO.Compression.ZipFile.CreateFromDirectory(carpetaTemp, rutaZip);
+				if (Directory.Exists(carpetaTemp))
 				{
-					Directory.Delete(text2, true);
+					Directory.Delete(carpetaTemp, true);
 				}
-				aNombreZip = text5;
+				aNombreZip = rutaZip;
 				result = true;
 			}
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception ex2 = ex;
-				aError = ex2.ToString();
+				aError = ex.ToString();
 				result = false;
 				ProjectData.ClearProjectError();
 			}
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
-			ProjectData.SetProjectError(ex3);
-			Exception ex4 = ex3;
-			aError = ex4.ToString();
+			ProjectData.SetProjectError(ex);
+			aError = ex.ToString();
 			result = false;
 			ProjectData.ClearProjectError();
 		}
