@@ -81,7 +81,6 @@ public class ProjectInstaller : Installer
 		catch (Exception ex)
 		{
 			ProjectData.SetProjectError(ex);
-			Exception ex2 = ex;
 			result = "Ahora Impresion";
 			ProjectData.ClearProjectError();
 		}
