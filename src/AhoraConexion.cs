@@ -104,7 +104,7 @@ public class AhoraConexion {
             pCn.InfoMessage += OnInfoMessage;
             returnval = true;
         } catch (Exception ex) {
-            aErr = ex.Message.ToString();
+            aErr = ex.Message;
             returnval = false;
         }
         return returnval;
@@ -119,7 +119,7 @@ public class AhoraConexion {
             }
             returnval = true;
         } catch (Exception ex) {
-            aErr = ex.Message.ToString();
+            aErr = ex.Message;
             returnval = false;
         }
         return returnval;
@@ -239,7 +239,7 @@ public class AhoraConexion {
                 aErr = "Error al Ejecutar el procedimiento " + aProcedimiento;
             }
         } catch (Exception ex) {
-            aErr = ex.Message.ToString();
+            aErr = ex.Message;
             returnval = false;
         } finally {
             if (cmSp != null) {
@@ -316,7 +316,7 @@ public class AhoraConexion {
             // here and returns null.
             dtResultado = ds.Tables[0];
         } catch (Exception ex) {
-            aErr = ex.Message.ToString();
+            aErr = ex.Message;
             dtResultado = null;
         } finally {
             if (sqlDA != null)
